@@ -7,7 +7,7 @@ using System.Text;
 
 namespace General
 {
-    class Tools
+    public class Tools
     {
         public static byte[] bmp = Encoding.ASCII.GetBytes("BM");
         public static byte[] gif = Encoding.ASCII.GetBytes("GIF");
