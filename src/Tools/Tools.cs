@@ -14,7 +14,7 @@ namespace General
         public static byte[] png = new byte[] { 0x89, 0x50, 0x4E, 0x47 };
 
         public static byte[] tiff = new byte[] { 0x49, 0x49, 0x2A };
-        public static byte[] tiff2 = new byte[] { 0x4D, 0x4D, 0x2A };
+        public static byte[] tiff2 = new byte[] { 0x4D, 0x4D, 0x00, 0x2A };
         public static byte[] jpeg = new byte[] { 0xff, 0xd8, 0xff };
 
         public static Random rng = new Random(Guid.NewGuid().GetHashCode());
