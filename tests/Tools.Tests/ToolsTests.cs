@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace General.Tests
@@ -68,8 +67,9 @@ namespace General.Tests
                 Array.Reverse(IntBytes);
                 Array.Reverse(SingleBytes);
             }
-            Assert.Equal(IntBytes, ms.ToArray()[0..4]);
-            Assert.Equal(SingleBytes, ms.ToArray()[4..8]);
+            byte[] Written = ms.ToArray();
+            Assert.Equal(IntBytes, Written[0..4]);
+            Assert.Equal(SingleBytes, Written[4..8]);
 
             ms.Seek(0, SeekOrigin.Begin);
             Assert.Equal(0x01020304, tools.ReadInt32(ms));
