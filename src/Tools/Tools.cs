@@ -142,7 +142,7 @@ namespace General
             // 78 9C - Default Compression
             // 78 DA - Best Compression
 
-            if (Bytes[0] == 0x78)
+            if (Bytes.Length > 1 && Bytes[0] == 0x78)
             {
                 if (Bytes[1] == 0x01)
                     return true;
@@ -158,7 +158,6 @@ namespace General
         {
             MemoryStream ms = ByteToStream(BitmapBytes);
             Bitmap bmp = new Bitmap(ms);
-            ms.Dispose();
             return bmp;
         }
 

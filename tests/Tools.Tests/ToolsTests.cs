@@ -25,6 +25,8 @@ namespace General.Tests
         [InlineData(new byte[] { 0x2E, 0x47, 0x49, 0x4D }, ".gim")]
         [InlineData(new byte[] { 0x68, 0x69, 0x0D, 0x0A }, ".txt")]
         [InlineData(new byte[] { 0x68, 0x01, 0x69 }, ".bin")]
+        [InlineData(new byte[] { }, ".txt")]
+        [InlineData(new byte[] { 0x78 }, ".txt")]
         public void GetFileExtensionTellsTypeFromFirstBytes(byte[] Bytes, string Expected)
         {
             Assert.Equal(Expected, Tools.GetFileExtension(Bytes));
