@@ -244,7 +244,6 @@ namespace General
         {
             byte[] Bytes = new byte[4];
             ms.Read(Bytes, 0, 4);
-            Bytes = Bytes.ToArray();
             return BitConverter.ToSingle(Bytes, 0);
         }
 
@@ -278,7 +277,6 @@ namespace General
         {
             byte[] Bytes = new byte[4];
             ms.Read(Bytes, 0, 4);
-            Bytes = Bytes.ToArray();
             return BitConverter.ToInt32(Bytes, 0);
         }
 
