@@ -157,8 +157,7 @@ namespace General
         public static Bitmap GetBitmap(byte[] BitmapBytes)
         {
             MemoryStream ms = ByteToStream(BitmapBytes);
-            Bitmap bmp = new Bitmap(ms);
-            return bmp;
+            return new Bitmap(ms);
         }
 
         public static string ReadStringAt(Stream ms, int location)
