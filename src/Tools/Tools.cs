@@ -42,7 +42,7 @@ namespace General
         {
             MemoryStream ms = new MemoryStream();
             ms.Write(Array,0, Array.Length);
-            ms.Seek(0, System.IO.SeekOrigin.Begin);
+            ms.Seek(0, SeekOrigin.Begin);
             return ms;
         }
 
@@ -50,7 +50,7 @@ namespace General
         {
             int Length = (int)stream.Length;
             byte[] Bytes = new byte[Length];
-            stream.Seek(0, System.IO.SeekOrigin.Begin);
+            stream.Seek(0, SeekOrigin.Begin);
             stream.Read(Bytes, 0, Length);
             return Bytes;
         }
