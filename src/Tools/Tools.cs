@@ -315,7 +315,7 @@ namespace General
 
         public static string ReadString(Stream ms, int limit = -1)
         {
-            int data = 0xFF;
+            int data;
             int length = 0;
             MemoryStream temp = new MemoryStream();
             while ((data = ms.ReadByte()) != 0 && data != -1)
