@@ -130,7 +130,7 @@ namespace General
         public static bool IsGim(byte[] Bytes)
         {
             string Magic = ReadString(ByteToStream(Bytes), 4);
-            if ((Magic.StartsWith("MIG")) | (Magic.EndsWith("GIM")))
+            if (Magic.StartsWith("MIG") || Magic.EndsWith("GIM"))
                 return true;
             else
                 return false;
